@@ -1,0 +1,165 @@
+using System;
+using System.IO;
+
+namespace ExchangeScript
+{
+    class Program
+    {
+        /// <summary>
+        /// Writes the message to the console, then appends it with a timestamp to the log in the
+        /// roaming application data folder, keeping about the last 1000 lines; IO errors are
+        /// swallowed so logging never stops the run.
+        /// </summary>
+        static void log_and_console(string Comment)
+        {
+            Console.WriteLine(Comment);
+            string LogFileName = "\\ExchangeScript.log";
+            int KeepLines = 1000;
+            try
+            {
+                string MyLogFileFolder = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+                string MyLogFile = MyLogFileFolder + LogFileName;
+                string MyLogFileOld = MyLogFile + ".old";
+                if (!Directory.Exists(MyLogFileFolder))
+                {
+                    Directory.CreateDirectory(MyLogFileFolder);
+                }
+                if (!File.Exists(MyLogFile))
+                {
+                    File.CreateText(MyLogFile).Close();
+                }
+                if (File.Exists(MyLogFileOld)) File.Delete(MyLogFileOld);
+                // The current log is renamed to .old and a fresh empty file is created, so the
+                // trimmed copy is written into a new file rather than rewriting the one being
+                // read.
+                File.Move(MyLogFile, MyLogFileOld);//erst mal old anlegen, dann alte löschen, so werden locks vermieden
+                File.CreateText(MyLogFile).Close();
+                // The old file is read twice: this first pass only counts its lines so the second
+                // pass knows where the kept tail starts.
+                int maxln = 0;
+                using (StreamReader r = new StreamReader(MyLogFileOld))// alte Datei einlesen
+                {
+                    string line;
+                    while ((line = r.ReadLine()) != null)
+                    {
+                        maxln++;
+                    }
+                }
+                using (StreamWriter w = File.AppendText(MyLogFile))// neue Datei über Stream Writer zum Schreiben öffnen
+                {
+                    int ln = 0;
+                    using (StreamReader r = new StreamReader(MyLogFileOld))// alte Datei einlesen
+                    {
+                        string line;
+                        while ((line = r.ReadLine()) != null)
+                        {
+                            // Keeps lines with index above maxln - KeepLines, so at most KeepLines
+                            // - 1 old lines survive before the new entry is appended; with 1500
+                            // old lines, indexes 501 to 1499 are kept (999 lines), and the new
+                            // line makes 1000.
+                            if (ln > maxln - KeepLines) w.WriteLine(line);
+                            ln++;
+                        }
+                    }
+                    File.Delete(MyLogFileOld);
+
+                    w.WriteLine(DateTime.Now.ToString() + ":" + Comment);
+                    w.Flush();
+                    w.Close();
+                }
+            }
+            catch (IOException)
+            {
+            }
+        }
+
+        static int Main(string[] args)
+        {
+            log_and_console("Seldenix ExchangeScript executing Exchange Shell Script...");
+
+            if (args.Length < 1)
+            {
+                log_and_console("ExchangeScript needs some arguments.");
+                return 1;
+            }
+
+            try
+            {
+
+                // Gather strings
+                string args_string = "";
+                // All arguments are joined with single spaces into one command string, so quoting
+                // given on the command line is not preserved.
+                for (int z = 0; z < args.Length; z++) args_string = args_string + " " + args[z];
+                args_string = args_string.Trim();
+                string PowershellPath = @"c:\program files\microsoft\exchange server\v14\";
+                string ExchangeCommand = @"-command "". '" + PowershellPath + @"bin\RemoteExchange.ps1'; Connect-ExchangeServer -auto; ";
+
+                string Ex15Path = "";
+                string Ex14Path = "";
+                string Ex13Path = "";
+
+                // check Registry for ExchangePath Infos
+                object Ex15Pathtest2 = Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\ExchangeServer\v15\Setup", "MsiInstallPath", "");
+                if (Ex15Pathtest2 != null) Ex15Path = Ex15Pathtest2.ToString();
+
+                object Ex14Pathtest2 = Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\ExchangeServer\v14\Setup", "MsiInstallPath", "");
+                if (Ex14Pathtest2 != null) Ex14Path = Ex14Pathtest2.ToString();
+
+                // Registry.GetValue returns null when the key is missing and the given default ""
+                // when only the value is missing, so both cases leave the path empty.
+                object Ex13Pathtest2 = Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Exchange\Setup", "MsiInstallPath", "");
+                if (Ex13Pathtest2 != null) Ex13Path = Ex13Pathtest2.ToString();
+
+
+                // Newest version wins: v15 is checked before v14, and the older key only when
+                // neither is found.
+                if (Ex15Path != "")
+                {
+                    PowershellPath = Ex15Path;
+                    ExchangeCommand = @"-command "". '" + PowershellPath + @"bin\RemoteExchange.ps1'; Connect-ExchangeServer -auto; " + args_string;
+                    log_and_console(string.Format("Found Exchange 2013 at {0}", PowershellPath));
+                }
+                else if (Ex14Path != "")
+                {
+                    PowershellPath = Ex14Path;
+                    ExchangeCommand = @"-command "". '" + PowershellPath + @"bin\RemoteExchange.ps1'; Connect-ExchangeServer -auto; " + args_string;
+                    log_and_console(string.Format("Found Exchange 2010 at {0}", PowershellPath));
+                }
+                else if (Ex13Path != "")
+                {
+                    PowershellPath = Ex13Path;
+                    // This version loads a console file instead of dot-sourcing
+                    // RemoteExchange.ps1, and the user's command is wrapped in its own quotes.
+                    ExchangeCommand = @"-PSConsoleFile """ + PowershellPath + @"bin\exshell.psc1"" -command """ + args_string + "\"";
+                    log_and_console(string.Format("Found Exchange 2007 at {0}", PowershellPath));
+                }
+                else
+                {
+                    // we do not find any information about Exchange
+                    log_and_console("Did not find any Exchange!");
+                    return 1;
+                }
+                log_and_console(string.Format("Executing Powershell {0}", ExchangeCommand));
+
+                System.Diagnostics.Process pProcess = System.Diagnostics.Process.Start("powershell.exe", ExchangeCommand);
+
+                // Waits at most 200000 ms (200 seconds); if the shell is still running then,
+                // reading ExitCode throws and the outer handler logs the exception.
+                pProcess.WaitForExit(200000);
+
+                log_and_console(string.Format("Powershell returns {0}", pProcess.ExitCode));
+                log_and_console("ok.");
+            }
+            catch (Exception ex)
+            {
+                log_and_console("Exception occured:");
+                log_and_console(ex.ToString());
+                Console.WriteLine("Please send ExchangeScript.log file to support@helpdesk.example for support with this!");
+            }
+            // Exceptions caught above still end with return code 0; only missing arguments or no
+            // installed version return 1.
+            return 0;
+        }
+    }
+}
