@@ -117,13 +117,13 @@ namespace ExchangeScript
                 if (Ex15Path != "")
                 {
                     PowershellPath = Ex15Path;
-                    ExchangeCommand = @"-command "". '" + PowershellPath + @"bin\RemoteExchange.ps1'; Connect-ExchangeServer -auto; " + args_string;
+                    ExchangeCommand = @"-command "". '" + PowershellPath + @"bin\RemoteExchange.ps1'; Connect-ExchangeServer -auto; " + args_string + "\"";
                     log_and_console(string.Format("Found Exchange 2013 at {0}", PowershellPath));
                 }
                 else if (Ex14Path != "")
                 {
                     PowershellPath = Ex14Path;
-                    ExchangeCommand = @"-command "". '" + PowershellPath + @"bin\RemoteExchange.ps1'; Connect-ExchangeServer -auto; " + args_string;
+                    ExchangeCommand = @"-command "". '" + PowershellPath + @"bin\RemoteExchange.ps1'; Connect-ExchangeServer -auto; " + args_string + "\"";
                     log_and_console(string.Format("Found Exchange 2010 at {0}", PowershellPath));
                 }
                 else if (Ex13Path != "")
