@@ -1,0 +1,5 @@
+namespace InstallSendConnector
+{
+    public delegate void Delegatelog(string whattolog);
+    public delegate void DelegateThreadFinished();
+}
