@@ -1,0 +1,236 @@
+extern alias service;
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.CompilerServices;
+using System.Text;
+using System.Threading;
+using Xunit;
+using Seldenix = service::Seldenix;
+
+namespace MultiSendcon.Tests
+{
+    public class SharedTests
+    {
+        class TestSettings : Seldenix.Settings_with_Licensing
+        {
+            public int Saves;
+            public override void SaveSettings() { Saves++; }
+            public override void LoadSettings(bool ignore_cache) { }
+        }
+
+        class CountingLicensing : Seldenix.LicensingWithoutUI
+        {
+            public int Warned5, WarnedExpired;
+            public CountingLicensing(Seldenix.Settings_with_Licensing s) : base("MLTSNDCN", s) { }
+            public override void do_warn_about_5_days_trial_left() { Warned5++; }
+            public override void do_warn_about_license_expired() { WarnedExpired++; }
+        }
+
+        // A settings object whose trial started the given number of days ago (the ID starts with that date).
+        static (TestSettings settings, CountingLicensing license) Trial_started_days_ago(int days)
+        {
+            var s = new TestSettings();
+            var l = new CountingLicensing(s);
+            Assert.True(l.At_Program_Start());
+            s.ID = new service::Base26Calculations.Base26(DateTime.Today.AddDays(-days).ToString("yyyyMMdd")).ToString() + s.ID.Substring(8);
+            return (s, l);
+        }
+
+        [Fact]
+        public void Fresh_settings_start_the_trial_with_ID_and_Init()
+        {
+            var s = new TestSettings();
+            var l = new CountingLicensing(s);
+            Assert.True(l.At_Program_Start());
+            Assert.Equal(1, l.Licensestate());
+            Assert.True(l.Is_valid());
+            Assert.NotEqual("", s.ID);
+            Assert.NotEqual("", s.Init);
+            Assert.Equal(1, s.Saves);
+
+            // A second start keeps ID and Init.
+            string id = s.ID, init = s.Init;
+            Assert.True(l.At_Program_Start());
+            Assert.Equal(id, s.ID);
+            Assert.Equal(init, s.Init);
+        }
+
+        [Fact]
+        public void Trial_started_31_days_ago_is_over_and_warns_once()
+        {
+            var (s, l) = Trial_started_days_ago(31);
+            Assert.Equal(0, l.Licensestate());
+            Assert.False(l.At_Program_Start());
+            Assert.False(l.Is_valid());
+
+            int saves = s.Saves;
+            l.Maybe_warn_about_license_expired();
+            l.Maybe_warn_about_license_expired();
+            l.Maybe_warn_about_5_days_trial_left();
+            Assert.Equal(1, l.WarnedExpired);
+            Assert.Equal(0, l.Warned5);
+            Assert.True(s.Warned_about_license_expired);
+            Assert.Equal(saves + 1, s.Saves);
+        }
+
+        [Fact]
+        public void Five_day_warning_comes_once_in_the_last_five_days_only()
+        {
+            var (s20, l20) = Trial_started_days_ago(20);
+            l20.Maybe_warn_about_5_days_trial_left();
+            l20.Maybe_warn_about_license_expired();
+            Assert.Equal(0, l20.Warned5 + l20.WarnedExpired);
+
+            var (s, l) = Trial_started_days_ago(27);
+            Assert.Equal(1, l.Licensestate());
+            l.Maybe_warn_about_5_days_trial_left();
+            l.Maybe_warn_about_5_days_trial_left();
+            Assert.Equal(1, l.Warned5);
+            Assert.True(s.Warned_about_5_days_left);
+        }
+
+        [Fact]
+        public void A_typed_activation_code_does_not_license()
+        {
+            var (s, l) = Trial_started_days_ago(3);
+            s.Code = "ABCDEFGHIJ";
+            s.Activationcode = "ABCDEFGHIJKLMNOP";
+            Assert.Equal(1, l.Licensestate());
+            Assert.False(l.Licensed_as_PRO());
+
+            var (expired, le) = Trial_started_days_ago(40);
+            expired.Code = "TEBAXXXXXX";
+            expired.Activationcode = "ABCDEFGHIJKLMNOP";
+            expired.LicensedUntil = DateTime.Today.AddDays(30).ToString("yyyyMMdd");
+            Assert.Equal(0, le.Licensestate());
+        }
+
+        [Fact]
+        public void Licence_server_stand_in_refuses_through_http_proxy()
+        {
+            int port = Free_port();
+            var psi = new ProcessStartInfo("python3", "\"" + Path.Combine(Repo_root(), "stubs", "licenceserver", "licenceserver.py") + "\" " + port)
+            { UseShellExecute = false, RedirectStandardOutput = true };
+            using (var p = Process.Start(psi))
+            {
+                try
+                {
+                    p.StandardOutput.ReadLine(); // listening
+                    Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + port);
+                    string activate = Seldenix.WebFetch.GetWebPage("http://www.vendor.example/ordersystem/activate.aspx?product=MLTSNDLT&code="
+                        + Seldenix.LicensingWithoutUI.AdjustStringForHTTP("AB CD&E") + "&init=XYZ");
+                    string validate = Seldenix.WebFetch.GetWebPage("http://www.vendor.example/ordersystem/validate.aspx?product=MLTSNDLT&code=X");
+                    Assert.Contains("<retcode>ERROR</retcode>", activate);
+                    Assert.Contains("<retcode>FAILED</retcode>", validate);
+
+                    p.Kill();
+                    p.WaitForExit();
+                    // A failed request gives "" instead of an exception.
+                    Assert.Equal("", Seldenix.WebFetch.GetWebPage("http://www.vendor.example/ordersystem/validate.aspx?x=1"));
+                }
+                finally
+                {
+                    if (!p.HasExited) p.Kill();
+                }
+            }
+        }
+
+        [Fact]
+        public void Passwords_encrypt_and_decrypt_and_the_schemes_differ()
+        {
+            string enc = Seldenix.AES_String_Encryption_2024.Encrypt("pässwort 1", "key");
+            Assert.NotEqual(enc, Seldenix.AES_String_Encryption_2024.Encrypt("pässwort 1", "key"));
+            Assert.Equal("pässwort 1", Seldenix.AES_String_Encryption_2024.Decrypt(enc, "key"));
+            Assert.Equal("", Seldenix.AES_String_Encryption_2024.Decrypt(Seldenix.AES_String_Encryption_2024.Encrypt("", "key"), "key"));
+            string old = null;
+            try { old = Seldenix.AES_String_Encryption.Decrypt(enc, "key"); } catch (Exception) { }
+            Assert.NotEqual("pässwort 1", old);
+        }
+
+        [Fact]
+        public void SendMime_delivers_and_a_550_shows_in_status_and_session_log()
+        {
+            var server = new TcpListener(IPAddress.Loopback, 0);
+            server.Start();
+            var received = new StringBuilder();
+            var thread = new Thread(() => Fake_smtp_server(server, received)) { IsBackground = true };
+            thread.Start();
+            try
+            {
+                var mime = new Chilkat.Mime();
+                mime.AddHeaderField("From", "alice@example.com");
+                mime.AddHeaderField("Subject", "relay test");
+                mime.SetBodyFromPlainText("hello");
+
+                var mailman = new Chilkat.MailMan();
+                mailman.SmtpHost = "127.0.0.1";
+                mailman.SmtpPort = ((IPEndPoint)server.LocalEndpoint).Port;
+                Assert.True(mailman.SendMime("alice@example.com", "bob@example.com, carol@example.com", mime.GetMime()));
+                Assert.Equal(250, mailman.LastSmtpStatus);
+                Assert.True(mailman.CloseSmtpConnection());
+                lock (received)
+                {
+                    Assert.Contains("RCPT TO:<carol@example.com>", received.ToString());
+                    Assert.Contains("Subject: relay test", received.ToString());
+                }
+
+                Assert.False(mailman.SendMime("alice@example.com", "bad@example.com", mime.GetMime()));
+                Assert.Equal(550, mailman.LastSmtpStatus);
+                Assert.Equal("550 5.1.1 <bad@example.com> User unknown",
+                    Seldenix.Email_Utilities.Chilkat_extract_Serverresponse_from_SMTP_Sessionlog(mailman.SmtpSessionLog, mailman.LastSmtpStatus.ToString()));
+
+                mailman.SmtpPort = Free_port();
+                Assert.False(mailman.SendMime("alice@example.com", "bob@example.com", mime.GetMime()));
+                Assert.Equal(0, mailman.LastSmtpStatus);
+                Assert.Equal("", mailman.SmtpSessionLog);
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+
+        static void Fake_smtp_server(TcpListener server, StringBuilder received)
+        {
+            try
+            {
+                while (true)
+                {
+                    using (var c = server.AcceptTcpClient())
+                    {
+                        var r = new StreamReader(c.GetStream(), Encoding.ASCII);
+                        var w = new StreamWriter(c.GetStream(), Encoding.ASCII) { NewLine = "\r\n", AutoFlush = true };
+                        w.WriteLine("220 test ESMTP");
+                        string line;
+                        bool data = false;
+                        while ((line = r.ReadLine()) != null)
+                        {
+                            lock (received) received.AppendLine(line);
+                            string u = line.ToUpper();
+                            if (data) { if (line == ".") { data = false; w.WriteLine("250 2.0.0 queued"); } }
+                            else if (u.StartsWith("RCPT") && u.Contains("BAD@")) w.WriteLine("550 5.1.1 <bad@example.com> User unknown");
+                            else if (u.StartsWith("DATA")) { w.WriteLine("354 go ahead"); data = true; }
+                            else if (u.StartsWith("QUIT")) { w.WriteLine("221 bye"); break; }
+                            else w.WriteLine("250 OK");
+                        }
+                    }
+                }
+            }
+            catch (Exception) { } // listener stopped
+        }
+
+        static int Free_port()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
+
+        static string Repo_root([CallerFilePath] string source = "") => Path.GetDirectoryName(Path.GetDirectoryName(source));
+    }
+}
