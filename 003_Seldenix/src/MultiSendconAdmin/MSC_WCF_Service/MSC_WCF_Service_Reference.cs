@@ -922,26 +922,6 @@ namespace MultiSendconAdmin.MSC_WCF_Service {
         }
     }
     
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
-    [System.ServiceModel.ServiceContractAttribute(ConfigurationName="MultiSendconWCFService.IMultiSendconWCFService")]
-    public interface IMultiSendconWCFService {
-        
-        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IMultiSendconWCFService/LoadConfig", ReplyAction="http://tempuri.org/IMultiSendconWCFService/LoadConfigResponse")]
-        MultiSendconAdmin.MSC_WCF_Service.cMultiSendconSettings LoadConfig();
-        
-        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IMultiSendconWCFService/SaveConfig", ReplyAction="http://tempuri.org/IMultiSendconWCFService/SaveConfigResponse")]
-        void SaveConfig(MultiSendconAdmin.MSC_WCF_Service.cMultiSendconSettings config);
-        
-        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IMultiSendconWCFService/getNextLogLine", ReplyAction="http://tempuri.org/IMultiSendconWCFService/getNextLogLineResponse")]
-        string getNextLogLine();
-        
-        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IMultiSendconWCFService/Reconnect_to_log", ReplyAction="http://tempuri.org/IMultiSendconWCFService/Reconnect_to_logResponse")]
-        void Reconnect_to_log();
-        
-        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IMultiSendconWCFService/getVersion", ReplyAction="http://tempuri.org/IMultiSendconWCFService/getVersionResponse")]
-        string getVersion();
-    }
-    
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     public class MultiSendconWCFServiceClient : System.ServiceModel.ClientBase<IMultiSendconWCFService>, IMultiSendconWCFService {
