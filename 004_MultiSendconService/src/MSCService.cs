@@ -112,6 +112,7 @@ namespace MultiSendconService
                 WCFserviceHost = null;
             }
 
+            ccSMTP_Server.StopListening();
             MSC_shutdownEventSMTP.Set();
             MSC_shutdownEventDistribution.Set();
             MSC_thread_SMTP.Join(10000);
@@ -137,7 +138,7 @@ namespace MultiSendconService
                     {
                         if (c.workSocket == null)
                             tobedeleted = c;
-                        if (c.smtp_state != StateObject.state.start)
+                        if (c.smtp_state != smtp_states.waiting_for_connection)
                         {
                             TimeSpan age = DateTime.Now - c.inactive_since;
                             int age_seconds = age.Days * 24 * 60 * 60 + age.Hours * 60 * 60 + age.Minutes * 60 + age.Seconds;
@@ -1148,7 +1149,8 @@ namespace MultiSendconService
                     Retry_Queue_Entry found_r = null;
                     foreach (Retry_Queue_Entry r in Retry_Queue)
                     {
-                        if (r.filename == filename)
+                        // entries are named with a backslash, while GetFiles under Mono gives "/"
+                        if (r.filename.Replace('\\', '/') == filename.Replace('\\', '/'))
                         {
                             found_r = r;
                             break;

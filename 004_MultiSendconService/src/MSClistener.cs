@@ -37,7 +37,7 @@ namespace MultiSendconService
 			{
 				Socket sock = so.workSocket;
 				so.workSocket = null;
-				sock.Close();
+				if ( sock != null ) sock.Close();
 			}
 			thread_ccSMTP.Join(10000);
 		}
@@ -180,6 +180,8 @@ namespace MultiSendconService
 					MSCService.log ( MultiSendconService.Resources.str.strIncomingSMTPdenied );
 					state.workSocket = null;
 					handler.Close();
+					new_connection_accepted.Set();
+					return;
 				}
 
 				IPEndPoint remoteEP = state.workSocket.RemoteEndPoint as IPEndPoint;

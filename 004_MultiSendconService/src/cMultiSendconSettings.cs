@@ -253,7 +253,10 @@ namespace MultiSendconService
                     // with the defaults is written, so the read below always has a file to load.
                     Settings_with_Licensing_Init();
                     SMTP_Relay_Accounts = new List<SMTP_Relay_Account>();
-                    
+                    // The ID kept per machine in the registry survives a deleted file, so the trial does not start again.
+                    Microsoft.Win32.RegistryKey rkey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Software", true).CreateSubKey("SeldenixMSC");
+                    ID = rkey.GetValue(System.Environment.MachineName, "") as String;
+                    rkey.Close();
                     SaveSettings();
                 }
             }
