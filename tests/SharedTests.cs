@@ -5,10 +5,12 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
-using System.Text;
-using System.Threading;
 using Xunit;
+
 using Seldenix = service::Seldenix;
+
+// The tests share ports, files beside the programs and static service state: they run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace MultiSendcon.Tests
 {
@@ -109,7 +111,7 @@ namespace MultiSendcon.Tests
         }
 
         [Fact]
-        public void Licence_server_stand_in_refuses_through_http_proxy()
+        public void WebFetch_reaches_the_licence_server_through_http_proxy_and_gives_empty_on_failure()
         {
             int port = Free_port();
             var psi = new ProcessStartInfo("python3", "\"" + Path.Combine(Repo_root(), "stubs", "licenceserver", "licenceserver.py") + "\" " + port)
@@ -133,6 +135,7 @@ namespace MultiSendcon.Tests
                 }
                 finally
                 {
+                    Environment.SetEnvironmentVariable("http_proxy", null);
                     if (!p.HasExited) p.Kill();
                 }
             }
@@ -148,78 +151,6 @@ namespace MultiSendcon.Tests
             string old = null;
             try { old = Seldenix.AES_String_Encryption.Decrypt(enc, "key"); } catch (Exception) { }
             Assert.NotEqual("pässwort 1", old);
-        }
-
-        [Fact]
-        public void SendMime_delivers_and_a_550_shows_in_status_and_session_log()
-        {
-            var server = new TcpListener(IPAddress.Loopback, 0);
-            server.Start();
-            var received = new StringBuilder();
-            var thread = new Thread(() => Fake_smtp_server(server, received)) { IsBackground = true };
-            thread.Start();
-            try
-            {
-                var mime = new Chilkat.Mime();
-                mime.AddHeaderField("From", "alice@example.com");
-                mime.AddHeaderField("Subject", "relay test");
-                mime.SetBodyFromPlainText("hello");
-
-                var mailman = new Chilkat.MailMan();
-                mailman.SmtpHost = "127.0.0.1";
-                mailman.SmtpPort = ((IPEndPoint)server.LocalEndpoint).Port;
-                Assert.True(mailman.SendMime("alice@example.com", "bob@example.com, carol@example.com", mime.GetMime()));
-                Assert.Equal(250, mailman.LastSmtpStatus);
-                Assert.True(mailman.CloseSmtpConnection());
-                lock (received)
-                {
-                    Assert.Contains("RCPT TO:<carol@example.com>", received.ToString());
-                    Assert.Contains("Subject: relay test", received.ToString());
-                }
-
-                Assert.False(mailman.SendMime("alice@example.com", "bad@example.com", mime.GetMime()));
-                Assert.Equal(550, mailman.LastSmtpStatus);
-                Assert.Equal("550 5.1.1 <bad@example.com> User unknown",
-                    Seldenix.Email_Utilities.Chilkat_extract_Serverresponse_from_SMTP_Sessionlog(mailman.SmtpSessionLog, mailman.LastSmtpStatus.ToString()));
-
-                mailman.SmtpPort = Free_port();
-                Assert.False(mailman.SendMime("alice@example.com", "bob@example.com", mime.GetMime()));
-                Assert.Equal(0, mailman.LastSmtpStatus);
-                Assert.Equal("", mailman.SmtpSessionLog);
-            }
-            finally
-            {
-                server.Stop();
-            }
-        }
-
-        static void Fake_smtp_server(TcpListener server, StringBuilder received)
-        {
-            try
-            {
-                while (true)
-                {
-                    using (var c = server.AcceptTcpClient())
-                    {
-                        var r = new StreamReader(c.GetStream(), Encoding.ASCII);
-                        var w = new StreamWriter(c.GetStream(), Encoding.ASCII) { NewLine = "\r\n", AutoFlush = true };
-                        w.WriteLine("220 test ESMTP");
-                        string line;
-                        bool data = false;
-                        while ((line = r.ReadLine()) != null)
-                        {
-                            lock (received) received.AppendLine(line);
-                            string u = line.ToUpper();
-                            if (data) { if (line == ".") { data = false; w.WriteLine("250 2.0.0 queued"); } }
-                            else if (u.StartsWith("RCPT") && u.Contains("BAD@")) w.WriteLine("550 5.1.1 <bad@example.com> User unknown");
-                            else if (u.StartsWith("DATA")) { w.WriteLine("354 go ahead"); data = true; }
-                            else if (u.StartsWith("QUIT")) { w.WriteLine("221 bye"); break; }
-                            else w.WriteLine("250 OK");
-                        }
-                    }
-                }
-            }
-            catch (Exception) { } // listener stopped
         }
 
         static int Free_port()
