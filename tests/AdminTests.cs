@@ -1,7 +1,5 @@
 extern alias admin;
 using System;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.ServiceModel;
 using System.Windows.Forms;
@@ -62,10 +60,7 @@ public class AdminTests
     [Fact]
     public void FormConfig_OK_saves_the_checked_fields_through_the_service()
     {
-        var l = new TcpListener(IPAddress.Loopback, 0);
-        l.Start();
-        var uri = new Uri("http://127.0.0.1:" + ((IPEndPoint)l.LocalEndpoint).Port + "/MultiSendconService/");
-        l.Stop();
+        var uri = new Uri("http://127.0.0.1:" + MultiSendcon.Tests.ServiceTests.FreePort() + "/MultiSendconService/");
         var service = new Service();
         var host = new ServiceHost(service, uri);
         host.AddServiceEndpoint(typeof(Svc.IMultiSendconWCFService), new BasicHttpBinding(), "");

@@ -41,7 +41,7 @@ namespace MultiSendcon.Tests
             return Directory.Exists(d) ? Directory.GetFiles(d, "*.eml") : new string[0];
         }
 
-        static int FreePort()
+        internal static int FreePort()
         {
             var l = new TcpListener(IPAddress.Loopback, 0);
             l.Start();

@@ -2,8 +2,6 @@ extern alias service;
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using Xunit;
 
@@ -113,7 +111,7 @@ namespace MultiSendcon.Tests
         [Fact]
         public void WebFetch_reaches_the_licence_server_through_http_proxy_and_gives_empty_on_failure()
         {
-            int port = Free_port();
+            int port = ServiceTests.FreePort();
             var psi = new ProcessStartInfo("python3", "\"" + Path.Combine(Repo_root(), "stubs", "licenceserver", "licenceserver.py") + "\" " + port)
             { UseShellExecute = false, RedirectStandardOutput = true };
             using (var p = Process.Start(psi))
@@ -151,15 +149,6 @@ namespace MultiSendcon.Tests
             string old = null;
             try { old = Seldenix.AES_String_Encryption.Decrypt(enc, "key"); } catch (Exception) { }
             Assert.NotEqual("pässwort 1", old);
-        }
-
-        static int Free_port()
-        {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
         }
 
         static string Repo_root([CallerFilePath] string source = "") => Path.GetDirectoryName(Path.GetDirectoryName(source));

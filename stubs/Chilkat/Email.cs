@@ -9,17 +9,20 @@ namespace Chilkat
     public class Email
     {
         private MimeMessage message = new MimeMessage();
+        private List<MailboxAddress> to = new List<MailboxAddress>();
 
         public bool LoadEml(string path)
         {
             try
             {
                 message = MimeMessage.Load(path);
+                to = To_mailboxes();
                 return true;
             }
             catch
             {
                 message = new MimeMessage();
+                to = new List<MailboxAddress>();
                 return false;
             }
         }
@@ -41,16 +44,15 @@ namespace Chilkat
 
         public int NumTo
         {
-            get { return To_mailboxes().Count; }
+            get { return to.Count; }
         }
 
         public string GetToAddr(int index)
         {
-            List<MailboxAddress> to = To_mailboxes();
             return (index < 0 || index >= to.Count) ? "" : to[index].Address;
         }
 
-        // The To header may also separate its addresses with ';'.
+        // The To header may also separate its addresses with ';'. Read once, when the file is loaded.
         private List<MailboxAddress> To_mailboxes()
         {
             string raw = message.Headers[HeaderId.To];
