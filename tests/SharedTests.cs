@@ -58,10 +58,13 @@ namespace MultiSendcon.Tests
             Assert.Equal(init, s.Init);
         }
 
-        [Fact]
-        public void Trial_started_31_days_ago_is_over_and_warns_once()
+        // -1: a start date after today (an ID written through SaveConfig, or a clock set back).
+        [Theory]
+        [InlineData(31)]
+        [InlineData(-1)]
+        public void Trial_started_31_days_ago_or_after_today_is_over_and_warns_once(int days)
         {
-            var (s, l) = Trial_started_days_ago(31);
+            var (s, l) = Trial_started_days_ago(days);
             Assert.Equal(0, l.Licensestate());
             Assert.False(l.At_Program_Start());
             Assert.False(l.Is_valid());

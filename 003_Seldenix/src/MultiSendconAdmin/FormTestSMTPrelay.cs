@@ -1,5 +1,4 @@
 using System;
-using System.Drawing;
 using System.Windows.Forms;
 using System.Threading.Tasks;
 using Seldenix;
@@ -16,12 +15,6 @@ namespace MultiSendconAdmin
         public MultiSendcon.SMTP_Relay_Account active_SMTP;
         public string defaultFrom = "";
         public string defaultTo = "";
-
-        private System.ComponentModel.IContainer components;
-        private System.Windows.Forms.ErrorProvider errorProvider1;
-        private System.Windows.Forms.Label lblAccount;
-        private System.Windows.Forms.TextBox tbFrom, tbTo, tbAnswer;
-        private System.Windows.Forms.Button btnSend, button1;
 
         public FormTestSMTPrelay()
         {
@@ -107,32 +100,136 @@ namespace MultiSendconAdmin
             base.Dispose(disposing);
         }
 
+        #region Windows Form Designer generated code
+        /// <summary>
+        /// Required method for Designer support - do not modify
+        /// the contents of this method with the code editor.
+        /// </summary>
         private void InitializeComponent()
         {
             this.components = new System.ComponentModel.Container();
             this.errorProvider1 = new System.Windows.Forms.ErrorProvider(this.components);
+            this.lblAccount = new System.Windows.Forms.Label();
+            this.label1 = new System.Windows.Forms.Label();
+            this.tbFrom = new System.Windows.Forms.TextBox();
+            this.label2 = new System.Windows.Forms.Label();
+            this.tbTo = new System.Windows.Forms.TextBox();
+            this.btnSend = new System.Windows.Forms.Button();
+            this.tbAnswer = new System.Windows.Forms.TextBox();
+            this.button1 = new System.Windows.Forms.Button();
+            ((System.ComponentModel.ISupportInitialize)(this.errorProvider1)).BeginInit();
+            this.SuspendLayout();
+            // 
+            // errorProvider1
+            // 
             this.errorProvider1.ContainerControl = this;
-            this.lblAccount = new Label { Location = new Point(12, 12), Size = new Size(440, 16) };
-            Label label1 = new Label { Location = new Point(12, 41), AutoSize = true, Text = "From:" };
-            this.tbFrom = new TextBox { Location = new Point(60, 38), Width = 280 };
-            Label label2 = new Label { Location = new Point(12, 67), AutoSize = true, Text = "To:" };
-            this.tbTo = new TextBox { Location = new Point(60, 64), Width = 280 };
-            this.btnSend = new Button { Location = new Point(365, 62), Size = new Size(87, 23), Text = "Send test" };
-            this.tbAnswer = new TextBox { Location = new Point(12, 96), Size = new Size(440, 120), Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Vertical };
-            this.button1 = new Button { Location = new Point(377, 226), Text = "Close", DialogResult = System.Windows.Forms.DialogResult.Cancel };
+            // 
+            // lblAccount
+            // 
+            this.lblAccount.Location = new System.Drawing.Point(12, 12);
+            this.lblAccount.Name = "lblAccount";
+            this.lblAccount.Size = new System.Drawing.Size(440, 16);
+            this.lblAccount.TabIndex = 0;
+            // 
+            // label1
+            // 
+            this.label1.AutoSize = true;
+            this.label1.Location = new System.Drawing.Point(12, 41);
+            this.label1.Name = "label1";
+            this.label1.Size = new System.Drawing.Size(32, 13);
+            this.label1.TabIndex = 1;
+            this.label1.Text = "From:";
+            // 
+            // tbFrom
+            // 
+            this.tbFrom.Location = new System.Drawing.Point(60, 38);
+            this.tbFrom.Name = "tbFrom";
+            this.tbFrom.Size = new System.Drawing.Size(280, 20);
+            this.tbFrom.TabIndex = 2;
+            // 
+            // label2
+            // 
+            this.label2.AutoSize = true;
+            this.label2.Location = new System.Drawing.Point(12, 67);
+            this.label2.Name = "label2";
+            this.label2.Size = new System.Drawing.Size(20, 13);
+            this.label2.TabIndex = 3;
+            this.label2.Text = "To:";
+            // 
+            // tbTo
+            // 
+            this.tbTo.Location = new System.Drawing.Point(60, 64);
+            this.tbTo.Name = "tbTo";
+            this.tbTo.Size = new System.Drawing.Size(280, 20);
+            this.tbTo.TabIndex = 4;
+            // 
+            // btnSend
+            // 
+            this.btnSend.Location = new System.Drawing.Point(365, 62);
+            this.btnSend.Name = "btnSend";
+            this.btnSend.Size = new System.Drawing.Size(87, 23);
+            this.btnSend.TabIndex = 5;
+            this.btnSend.Text = "Send test";
+            this.btnSend.UseVisualStyleBackColor = true;
             this.btnSend.Click += new System.EventHandler(this.btnSend_Click);
-            this.Controls.AddRange(new Control[] { lblAccount, label1, tbFrom, label2, tbTo, btnSend, tbAnswer, button1 });
+            // 
+            // tbAnswer
+            // 
+            this.tbAnswer.Location = new System.Drawing.Point(12, 96);
+            this.tbAnswer.Multiline = true;
+            this.tbAnswer.Name = "tbAnswer";
+            this.tbAnswer.ReadOnly = true;
+            this.tbAnswer.ScrollBars = System.Windows.Forms.ScrollBars.Vertical;
+            this.tbAnswer.Size = new System.Drawing.Size(440, 120);
+            this.tbAnswer.TabIndex = 6;
+            // 
+            // button1
+            // 
+            this.button1.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+            this.button1.Location = new System.Drawing.Point(377, 226);
+            this.button1.Name = "button1";
+            this.button1.Size = new System.Drawing.Size(75, 23);
+            this.button1.TabIndex = 7;
+            this.button1.Text = "Close";
+            this.button1.UseVisualStyleBackColor = true;
+            // 
+            // FormTestSMTPrelay
+            // 
             this.AcceptButton = this.btnSend;
             this.CancelButton = this.button1;
             this.ClientSize = new System.Drawing.Size(464, 261);
+            this.Controls.Add(this.lblAccount);
+            this.Controls.Add(this.label1);
+            this.Controls.Add(this.tbFrom);
+            this.Controls.Add(this.label2);
+            this.Controls.Add(this.tbTo);
+            this.Controls.Add(this.btnSend);
+            this.Controls.Add(this.tbAnswer);
+            this.Controls.Add(this.button1);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
             this.MaximizeBox = false;
             this.MinimizeBox = false;
-            this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
             this.Name = "FormTestSMTPrelay";
+            this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
             this.Text = "Test SMTP account";
-            this.Load += new System.EventHandler(this.FormTestSMTPrelay_Load);
             this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.FormTestSMTPrelay_FormClosing);
+            this.Load += new System.EventHandler(this.FormTestSMTPrelay_Load);
+            ((System.ComponentModel.ISupportInitialize)(this.errorProvider1)).EndInit();
+            this.ResumeLayout(false);
+            this.PerformLayout();
+
         }
+        #endregion Windows Form Designer generated code
+
+        private System.ComponentModel.IContainer components;
+        private System.Windows.Forms.ErrorProvider errorProvider1;
+        private System.Windows.Forms.Label lblAccount;
+        private System.Windows.Forms.Label label1;
+        private System.Windows.Forms.TextBox tbFrom;
+        private System.Windows.Forms.Label label2;
+        private System.Windows.Forms.TextBox tbTo;
+        private System.Windows.Forms.Button btnSend;
+        private System.Windows.Forms.TextBox tbAnswer;
+        private System.Windows.Forms.Button button1;
     }
 }

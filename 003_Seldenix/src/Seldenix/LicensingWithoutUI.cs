@@ -99,12 +99,14 @@ namespace Seldenix
         }
 
         /// <summary>
-        /// Days left in the trial; 0 or less when it is over or the ID holds no start date.
+        /// Days left in the trial; 0 or less when it is over, the ID holds no start date or its
+        /// date lies after today.
         /// </summary>
         private int Trial_days_left()
         {
             DateTime start;
             if (!Trial_start_from_ID(Settings.ID, out start)) return 0;
+            if (start.Date > DateTime.Today) return 0;
             return Trial_days - (int)(DateTime.Today - start.Date).TotalDays;
         }
 
