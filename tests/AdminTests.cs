@@ -14,6 +14,8 @@ public class AdminTests
     [InlineData("admin@corp.local", true)]
     [InlineData("admin@Corp.LOCAL", true)]
     [InlineData("no address", true)]
+    [InlineData("Bob <admin@example.com>", true)]
+    [InlineData("admin@relay.example", false)]
     public void IsEmailNotDotLocal_refuses_local_domains_and_shows_the_page(string text, bool fault)
     {
         var ep = new ErrorProvider();

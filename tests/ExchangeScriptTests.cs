@@ -9,7 +9,7 @@ namespace MultiSendcon.Tests
     public class ExchangeScriptTests
     {
         // Runs ExchangeScript.exe under Mono with its own registry folder, log folder and the powershell stand-in on PATH.
-        static (int code, string output, string log) Run(string registryV15Path, string args, [CallerFilePath] string source = "")
+        static (int code, string output, string log) Run(string registryV15Path, string args, bool shell = true, [CallerFilePath] string source = "")
         {
             string dir = Path.Combine(Path.GetTempPath(), "exscript-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
@@ -29,7 +29,7 @@ namespace MultiSendcon.Tests
             psi.EnvironmentVariables["MONO_REGISTRY_PATH"] = dir;
             psi.EnvironmentVariables["XDG_CONFIG_HOME"] = dir;
             psi.EnvironmentVariables["MONO_IOMAP"] = "all";
-            psi.EnvironmentVariables["PATH"] = Path.Combine(stubs, "stubs", "powershell") + ":" + Environment.GetEnvironmentVariable("PATH");
+            psi.EnvironmentVariables["PATH"] = (shell ? Path.Combine(stubs, "stubs", "powershell") + ":" : "") + Environment.GetEnvironmentVariable("PATH");
             using (var p = Process.Start(psi))
             {
                 string output = p.StandardOutput.ReadToEnd();
@@ -51,8 +51,11 @@ namespace MultiSendcon.Tests
         }
 
         [Fact]
-        public void Stops_with_code_1_without_arguments_or_Exchange()
+        public void Stops_with_code_1_without_arguments_or_Exchange_or_a_shell()
         {
+            var noshell = Run(@"C:\Exchange\", "Get-Mailbox", false);
+            Assert.Equal(1, noshell.code);
+            Assert.Contains("Exception occured:", noshell.output);
             var none = Run(null, "Get-Mailbox");
             Assert.Equal(1, none.code);
             Assert.Contains("Did not find any Exchange!", none.log);

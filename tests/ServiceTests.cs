@@ -130,7 +130,7 @@ namespace MultiSendcon.Tests
 
             public string Say(string line)
             {
-                byte[] b = Encoding.ASCII.GetBytes(line + "\r\n");
+                byte[] b = Encoding.UTF8.GetBytes(line + "\r\n");
                 tcp.GetStream().Write(b, 0, b.Length);
                 return reader.ReadLine();
             }
@@ -203,12 +203,14 @@ namespace MultiSendcon.Tests
                 Assert.StartsWith("250 ", s.Say("RCPT TO:<bob@a.example>"));
                 Assert.StartsWith("250 ", s.Say("RCPT TO:<carol@b.example>"));
                 Assert.StartsWith("354 ", s.Say("DATA"));
-                Assert.StartsWith("250 ", s.Say("Subject: hi\r\n\r\nHello.\r\n."));
+                // 15 bytes before the 2-byte letters: the first 1024-byte read ends inside one of them
+                Assert.StartsWith("250 ", s.Say("Subject: hi\r\n\r\n" + new string('é', 600) + "\r\n."));
                 Assert.StartsWith("221 ", s.Say("QUIT"));
             }
             var queued = Files("queue").Select(File.ReadAllText).ToList();
             Assert.Equal(2, queued.Count);
             Assert.Single(queued, q => q.Contains("X-MultiSendcon-Recipient: <bob@a.example>") && !q.Contains("carol"));
+            Assert.All(queued, q => Assert.Contains(new string('é', 600), q));
             Assert.Single(Files("archive"));
 
             c.LimitAccessIPranges[0] = new IPrange { startIP = IPAddress.Parse("10.0.0.1"), endIP = IPAddress.Parse("10.0.0.9") };
@@ -226,7 +228,9 @@ namespace MultiSendcon.Tests
             {
                 var svc = Service(Config(FreePort(), sink.Port));
                 Queue("bob@a.example");
-                svc.Execute_Distribution();
+                // the receiver still holds the file at the first try to read it
+                using (File.Open(Path.Combine(Dir, "queue", "bob@a.example.eml"), FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                    svc.Execute_Distribution();
                 Wait(() => sink.Mails.Count == 1 && Files("queue").Length == 0);
                 Assert.StartsWith("MAIL FROM:<noreply@a.example>|RCPT TO:<bob@a.example>|", sink.Mails[0]);
                 Assert.Contains("<noreply@a.example>", sink.Mails[0].Split('\n').Single(l => l.StartsWith("From:")));

@@ -154,6 +154,26 @@ namespace MultiSendcon.Tests
             Assert.NotEqual("pässwort 1", old);
         }
 
+        [Fact]
+        public void Base26_orders_negative_numbers_and_x_minus_x_is_plain_zero()
+        {
+            var minusB = new service::Base26Calculations.Base26("-B");
+            var minusC = new service::Base26Calculations.Base26("-C");
+            Assert.True(minusB > minusC);
+            Assert.True(minusC < minusB);
+            Assert.Equal("A", (minusC - new service::Base26Calculations.Base26("-C")).ToString());
+        }
+
+        [Fact]
+        public void Date_header_is_in_English_and_an_IP_range_reads_without_spaces()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try { Assert.Matches(@"^Mon, 05 Jan 2026 10:30:00 [+-]\d{4}$", Seldenix.Email_Utilities.GetRFC822Date(new DateTime(2026, 1, 5, 10, 30, 0))); }
+            finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
+            Assert.Equal("10.0.0.1 - 10.0.0.9", new Seldenix.cIPrange("10.0.0.1-10.0.0.9").ToString());
+        }
+
         static string Repo_root([CallerFilePath] string source = "") => Path.GetDirectoryName(Path.GetDirectoryName(source));
     }
 }

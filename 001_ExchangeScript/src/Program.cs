@@ -150,6 +150,7 @@ namespace ExchangeScript
 
                 log_and_console(string.Format("Powershell returns {0}", pProcess.ExitCode));
                 log_and_console("ok.");
+                return pProcess.ExitCode;
             }
             catch (Exception ex)
             {
@@ -157,9 +158,9 @@ namespace ExchangeScript
                 log_and_console(ex.ToString());
                 Console.WriteLine("Please send ExchangeScript.log file to support@helpdesk.example for support with this!");
             }
-            // Exceptions caught above still end with return code 0; only missing arguments or no
-            // installed version return 1.
-            return 0;
+            // Exceptions caught above end with return code 1, as do missing arguments and no
+            // installed version; a finished run returns the shell's own exit code.
+            return 1;
         }
     }
 }

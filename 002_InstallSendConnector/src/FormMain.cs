@@ -177,7 +177,8 @@ namespace InstallSendConnector
                     log(errormessage);
                     // do not continue
                 }
-                // This copy never installs anything; only the elevated copy goes on.
+                // This copy never installs anything and closes; only the elevated copy goes on.
+                ThreadFinished();
                 return;
             }
 

@@ -74,6 +74,10 @@ namespace MultiSendconService
         {
             Config = new cMultiSendconSettings();
             Config.LoadSettings(true);
+            DailyLogfiles = Config.DailyLogfiles;
+            MaxLogfileLines = Config.MaxLogfileLines;
+            DeleteLogfilesAfterNrDays = Config.DeleteLogfilesAfterNrDays;
+            Logfile_options_configured = true;
 
             License = new MSC_Licensing("MLTSNDCN", Config);
             if( ! License.At_Program_Start())
@@ -134,6 +138,7 @@ namespace MultiSendconService
                         break;
 
                     StateObject tobedeleted = null;
+                    lock (ccSMTP_Server.connections)
                     foreach (StateObject c in ccSMTP_Server.connections)
                     {
                         if (c.workSocket == null)
@@ -163,7 +168,7 @@ namespace MultiSendconService
                     }
 
                     if (tobedeleted != null)
-                        ccSMTP_Server.connections.Remove(tobedeleted);
+                        lock (ccSMTP_Server.connections) ccSMTP_Server.connections.Remove(tobedeleted);
                 }
                 catch (Exception e)
                 {
@@ -439,7 +444,7 @@ namespace MultiSendconService
             }
             else
             {
-                Files_already_queued.Add(filename);
+                lock (lock_files_already_queued) Files_already_queued.Add(filename);
                 SendThreadParameters par = new SendThreadParameters();
                 par.filename = filename;
                 par.minutes_to_next_retry = minutes_to_next_retry;
@@ -510,7 +515,7 @@ namespace MultiSendconService
             {
                 debuglog(thread_nr, curSendThreads.Count(), "Component unlock failed");
                 Remove_Thread_number_from_list(thread_nr);
-                Files_already_queued.Remove(filename);
+                lock (lock_files_already_queued) Files_already_queued.Remove(filename);
                 return;
             }
 
@@ -527,7 +532,7 @@ namespace MultiSendconService
             {
                 try
                 {
-                    StreamWriter WriteFile = new StreamWriter(filename + ".filtered");
+                    using (StreamWriter WriteFile = new StreamWriter(filename + ".filtered"))
                     using (StreamReader file = new StreamReader(filename))
                     {
                         bool read_header = true;
@@ -570,10 +575,9 @@ namespace MultiSendconService
                         {
                             WriteFile.WriteLine(line);
                         }
-                        WriteFile.WriteLine(line);
                         file.Close();
+                        WriteFile.Close();
                     }
-                    WriteFile.Close();
                     break;
                 }
                 catch (System.IO.IOException exp)
@@ -613,6 +617,7 @@ namespace MultiSendconService
             try
             {
                 success = email.LoadMimeFile(filename + ".filtered");
+                if (!success) throw new IOException(filename + ".filtered");
             }
             catch
             {
@@ -1142,6 +1147,7 @@ namespace MultiSendconService
             path += "\\" + "retry";
             Directory.CreateDirectory(path);
             fileEntries = Directory.GetFiles(path, "*.eml");
+            lock (lock_files_already_queued)
             foreach (string filename in fileEntries)
             {
                 if (!Files_already_queued.Exists(x => x == filename) && curSendThreads.Count() < Config.Max_Threads)
@@ -1173,7 +1179,6 @@ namespace MultiSendconService
                         if (Send_out_Email_from_file(filename, next_retry_in_minutes))
                         {
                             Retry_Queue.Remove(found_r);
-                            Files_already_queued.Add(filename);
                         }
                         else
                         {
@@ -1367,7 +1372,7 @@ namespace MultiSendconService
                             }
                     }
 
-                    if ((DateTime.Now - last_time_shortened).Hours < 1 || !Logfile_options_configured || (Logfile_options_configured && DailyLogfiles))
+                    if ((DateTime.Now - last_time_shortened).TotalHours < 1 || !Logfile_options_configured || (Logfile_options_configured && DailyLogfiles))
                     {
                         // shortener is enabled and we are just too soon since last shortening 
                         // OR config is not yet loaded or error loading config
@@ -1475,7 +1480,7 @@ namespace MultiSendconService
                     string logfile = path + debuglogfile;
                     string backuplogfile = logfile + ".old";
 
-                    if ((DateTime.Now - debug_last_time_shortened).Hours < 1)
+                    if ((DateTime.Now - debug_last_time_shortened).TotalHours < 1)
                     {
                         // shortener is enabled and we are just too soon since last shortening 
 

@@ -33,6 +33,7 @@ namespace MultiSendconService
 		public static void StopListening()
 		{
 			shutdownEvent.Set();
+			lock ( connections )
 			foreach( StateObject so in connections )
 			{
 				Socket sock = so.workSocket;
@@ -79,12 +80,13 @@ namespace MultiSendconService
 				if ( Config.LocalIPAddress == "" )
 					Config.LocalIPAddress = get_own_IP();
 
+				Socket listener = null;
 				try
 				{
 					IPEndPoint localEndPoint = new IPEndPoint(IPAddress.Parse(Config.LocalIPAddress), Config.LocalIPport );
 
 					// Create a TCP/IP socket.
-					Socket listener = new Socket(AddressFamily.InterNetwork,
+					listener = new Socket(AddressFamily.InterNetwork,
 						SocketType.Stream, ProtocolType.Tcp );
 
 					// Bind the socket to the local endpoint and 
@@ -104,7 +106,11 @@ namespace MultiSendconService
 						myconnection.listener_no = counter;
 						myconnection.smtp_state = smtp_states.waiting_for_connection;
 						myconnection.inactive_since = DateTime.Now;
-						connections.Add ( myconnection );
+						lock ( connections )
+						{
+							connections.RemoveAll ( so => so.workSocket == null );
+							connections.Add ( myconnection );
+						}
 
 
 						// Start an asynchronous socket to listen for connections.
@@ -151,6 +157,7 @@ namespace MultiSendconService
 
 				catch (Exception)
 				{
+					if ( listener != null ) listener.Close();
 					Thread.Sleep( 3000 ); // after an error
 				}
 			}
@@ -238,7 +245,8 @@ namespace MultiSendconService
 				if (bytesRead > 0)
 				{
 					// There  might be more data, so store the data received so far.
-					state.sb.Append(Encoding.UTF8.GetString(state.buffer, 0, bytesRead));
+					char[] chars = new char[Encoding.UTF8.GetMaxCharCount(bytesRead)];
+					state.sb.Append(chars, 0, state.decoder.GetChars(state.buffer, 0, bytesRead, chars, 0));
 					content = state.sb.ToString();
 					while ( content.IndexOf("\r\n") > -1 )
 					{
@@ -258,11 +266,18 @@ namespace MultiSendconService
 				{
 					MSCService.log ( string.Format ( MultiSendconService.Resources.str.strSMTPclosed, state.listener_no.ToString()  ) );
 					state.workSocket = null;
+					handler.Close();
+					if ( state.msgWriter != null ) state.msgWriter.Close();
 				}
 			}
 			catch( Exception ex )
 			{
 				MSCService.debuglog ( "Exception in ReadCallback: " + ex.ToString() );
+				StateObject state = (StateObject)ar.AsyncState;
+				Socket sock = state.workSocket;
+				state.workSocket = null;
+				if ( sock != null ) sock.Close();
+				if ( state.msgWriter != null ) state.msgWriter.Close();
 			}
 			
 		}
@@ -452,7 +467,6 @@ namespace MultiSendconService
 							{
 								writer.WriteLine(line);
 							}
-							writer.WriteLine(line);
 
 
 						}
@@ -717,13 +731,15 @@ namespace MultiSendconService
 				// Complete sending the data to the remote device.
         state.workSocket.EndSend ( ar );
         state.inactive_since = DateTime.Now;
-        
-        // Signal that all bytes have been sent.
-        state.allDone.Set();
 			}
 			catch( Exception e )
 			{
   		    Console.WriteLine(e.ToString());
+			}
+			finally
+			{
+        // Signal that the send is over, also when it failed or the socket was closed.
+        ((StateObject) ar.AsyncState).allDone.Set();
 			}
 		}
 
@@ -755,6 +771,8 @@ namespace MultiSendconService
 		public byte[] buffer = new byte[BufferSize];
 		// Received data string.
 		public StringBuilder sb = new StringBuilder();
+		// Keeps the bytes of a character that a read cut in two until the next read.
+		public Decoder decoder = Encoding.UTF8.GetDecoder();
 		public ManualResetEvent allDone = new ManualResetEvent (false);
 		public DateTime inactive_since = DateTime.Now;
 		public int listener_no = 9999999;

@@ -117,7 +117,8 @@ namespace Base26Calculations
                 Base26 second_abs = new Base26( second.ToString());
                 second_abs.changesign();
                 result = first_abs - second_abs;
-                result.changesign();
+                // Equal numbers give zero, which stays positive.
+                if ( result.value != "A") result.changesign();
                 }
             else if ( first.sign_negative && !second.sign_negative)
                 {
@@ -211,12 +212,13 @@ namespace Base26Calculations
             {
             if ( !first.sign_negative && second.sign_negative) return true;
             if ( first.sign_negative && !second.sign_negative) return false;
+            // Between two negatives the one with the smaller magnitude is the greater.
+            if ( first.sign_negative && second.sign_negative) return new Base26( second.value) > new Base26( first.value);
 
             if ( first.value.Length > second.value.Length) return true;
             if ( first.value.Length < second.value.Length) return false;
 
-            // Lengths are equal at this point, so comparing letters compares the values. Between
-            // two negatives this still compares magnitudes.
+            // Lengths are equal at this point, so comparing letters compares the values.
             for ( int pos = 0; pos < first.value.Length; pos++)
                 {
                 if ( first.value[ pos] > second.value[ pos]) return true;

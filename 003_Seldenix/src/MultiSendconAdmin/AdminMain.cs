@@ -124,6 +124,7 @@ namespace MultiSendconAdmin
             f.Config=Config;
             f.License=License;
             f.ShowDialog();
+            f.Dispose();
         }
 
         //---------------------------------------------------------------------
@@ -278,12 +279,13 @@ namespace MultiSendconAdmin
                     WCFService = new MSC_WCF_Service.MultiSendconWCFServiceClient();
                 }
                 s = WCFService.getNextLogLine();
+                Disconnect_Counter=0;
                 }
                 catch (Exception ex)
                 {
                     log("Can't access WCFService: "+ex.ToString());
 
-                    // The form gives up after the 26th failure since load. At no more than one
+                    // The form gives up after the 26th failure in a row. At no more than one
                     // failure per 500 ms tick, that is at least about 13 seconds.
                     Disconnect_Counter++;
                     if (Disconnect_Counter > 25)
@@ -299,6 +301,7 @@ namespace MultiSendconAdmin
 
                     // Dropping the client makes the next tick build a new one instead of reusing
                     // this one.
+                    if (WCFService!=null) WCFService.Abort();
                     WCFService = null;
 
                     // The dashed line marks in the display where a poll failed.

@@ -210,8 +210,8 @@ namespace MultiSendconAdmin
             }
             // Selects the first listed address by default. The stored address replaces it only if
             // it is still on an interface that is up. Otherwise OK stores the first address in
-            // place of the old one.
-            cbLocalIP.SelectedIndex = 0;
+            // place of the old one; with no address listed, OK asks for one.
+            if (cbLocalIP.Items.Count > 0) cbLocalIP.SelectedIndex = 0;
             for (int i = 0; i < cbLocalIP.Items.Count; i++)
                 if (cbLocalIP.Items[i].ToString() == Config.LocalIPAddress)
                     cbLocalIP.SelectedIndex = i;

@@ -142,6 +142,7 @@ namespace MultiSendconAdmin
             Form.ShowDialog();
             AdminMain.defaultTestFrom = Form.defaultFrom;
             AdminMain.defaultTestTo = Form.defaultTo;
+            Form.Dispose();
         }
 
         /// <summary>

@@ -13,7 +13,7 @@ namespace Seldenix
         {
 
             Regex reg = new Regex(
-            @"[a-zA-Z0-9._%+-]+@[a-zA-Z0-9.-]+\.[a-zA-Z]{2,4}",
+            @"^[a-zA-Z0-9._%+-]+@[a-zA-Z0-9.-]+\.[a-zA-Z]{2,}$",
             RegexOptions.IgnorePatternWhitespace);
 
             bool isValid = false;
@@ -221,7 +221,7 @@ namespace Seldenix
                     string domain;
                     domain = tmpaddress.Substring(tmpaddress.IndexOf("@", 0) + 1);
                     if (
-                      ((int)domain.IndexOf("@", 0)) <= (0)
+                      ((int)domain.IndexOf("@", 0)) < (0)
                       &&
                        (((int)domain.IndexOf(".", 0)) > (0))
 
@@ -305,7 +305,7 @@ namespace Seldenix
                 string domain;
                 domain = tmpaddress.Substring(tmpaddress.IndexOf("@", 0) + 1);
                 if (
-                  ((int)domain.IndexOf("@", 0)) > (0)
+                  ((int)domain.IndexOf("@", 0)) >= (0)
                   )
                     return false;
 
@@ -491,7 +491,7 @@ namespace Seldenix
                                         rest = rest.Substring(octet3.Length + 1);
                                         octet4 = rest;
 
-                                        if ((octet4.IndexOf(".") <= 0)
+                                        if ((octet4.IndexOf(".") < 0)
                                             && octet4.Length >= 1)
                                         {
                                             if (String_to_Int32_or_zero(octet1) >= 0 && String_to_Int32_or_zero(octet1) <= 255 &&
@@ -535,14 +535,15 @@ namespace Seldenix
 
         public static string GetRFC822Date(DateTime dt)
         {
-            int dstHours = TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).Hours;
+            TimeSpan offset = TimeZone.CurrentTimeZone.GetUtcOffset(dt);
+            int dstHours = offset.Hours;
             string dstHoursString = "+" + dstHours.ToString().PadLeft(2, '0');
             if (dstHours < 0)
             {
                 int positive_dstHours = dstHours * -1;
                 dstHoursString = "-" + positive_dstHours.ToString().PadLeft(2, '0');
             }
-            return dt.ToString("ddd, dd MMM yyyy HH:mm:ss " + dstHoursString.PadRight(5, '0'));
+            return dt.ToString("ddd, dd MMM yyyy HH:mm:ss " + dstHoursString + Math.Abs(offset.Minutes).ToString("00"), System.Globalization.CultureInfo.InvariantCulture);
         }
 
 

@@ -21,8 +21,8 @@ namespace Seldenix
 
             if (fromtostr.IndexOf("-") > 0)
             {
-                startIP = IPAddress.Parse(fromtostr.Substring(0, fromtostr.IndexOf("-") - 1));
-                endIP = IPAddress.Parse(fromtostr.Substring(fromtostr.IndexOf("-") + 1));
+                startIP = IPAddress.Parse(fromtostr.Substring(0, fromtostr.IndexOf("-")).Trim());
+                endIP = IPAddress.Parse(fromtostr.Substring(fromtostr.IndexOf("-") + 1).Trim());
             }
 
         }

@@ -83,8 +83,8 @@ namespace symeDor
 
         private void Write_to_TextWriter( System.IO.TextWriter outfile)
         {
-            // The declaration claims ISO-8859-1, while StreamWriter writes UTF-8 by default.
-            outfile.WriteLine("<?xml version = \"1.0\" encoding = \"ISO-8859-1\" standalone = \"yes\" ?>");
+            // StreamWriter writes UTF-8 by default, and the declaration says so.
+            outfile.WriteLine("<?xml version = \"1.0\" encoding = \"UTF-8\" standalone = \"yes\" ?>");
             RootElement.Write_to_file(outfile, 0);
 
             // Closes the writer it was given, so callers must not write to it afterwards.
