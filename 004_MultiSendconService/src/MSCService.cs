@@ -348,10 +348,10 @@ namespace MultiSendconService
         }
 
         [HandleProcessCorruptedStateExceptions]
-        public void Send_NDR(Chilkat.Mime rejectedEmail, string errorstr, string failed_recipient, string original_emvelope_sender)
+        public void Send_NDR(Chilkat.Mime rejectedEmail, string errorstr, string failed_recipient, string original_envelope_sender)
         {
             if (Config.Allow_Internals_log)
-                debuglog("Send_NDR, failed recipient: " + failed_recipient + ", original sender: " + original_emvelope_sender);
+                debuglog("Send_NDR, failed recipient: " + failed_recipient + ", original sender: " + original_envelope_sender);
 
             Chilkat.Mime email = new Chilkat.Mime();
             email.UnlockComponent(ChilkatUnlockCode);
@@ -363,11 +363,11 @@ namespace MultiSendconService
                 email.AddHeaderField("MIME-Version", "1.0");
                 email.AddHeaderField("From", "Mail Delivery System MultiSendcon <" + Config.NDR_Sender + ">");
                 if (Config.NDR_to == 0)
-                    email.AddHeaderField("To", original_emvelope_sender);
+                    email.AddHeaderField("To", original_envelope_sender);
                 if (Config.NDR_to == 1)
                     email.AddHeaderField("To", Config.Postmaster);
                 if (Config.NDR_to == 2)
-                    email.AddHeaderField("To", original_emvelope_sender + "; " + Config.Postmaster);
+                    email.AddHeaderField("To", original_envelope_sender + "; " + Config.Postmaster);
                 email.AddHeaderField("Message-Id", "<multisendcon" + Path.GetRandomFileName() + ">");
                 email.AddHeaderField("Subject", String.Format(Resources.str.strNDRSubject, errorstr));
                 email.AddHeaderField("content-type", "multipart/report; report-type=delivery-status; boundary=\"" + mime_sep + "\";");
@@ -406,11 +406,11 @@ namespace MultiSendconService
                 email2.AddHeaderField("MIME-Version", "1.0");
                 email2.AddHeaderField("From", "Mail Delivery System MultiSendcon <" + Config.NDR_Sender + ">");
                 if (Config.NDR_to == 0)
-                    email2.AddHeaderField("To", original_emvelope_sender);
+                    email2.AddHeaderField("To", original_envelope_sender);
                 if (Config.NDR_to == 1)
                     email2.AddHeaderField("To", Config.Postmaster);
                 if (Config.NDR_to == 2)
-                    email2.AddHeaderField("To", original_emvelope_sender + "; " + Config.Postmaster);
+                    email2.AddHeaderField("To", original_envelope_sender + "; " + Config.Postmaster);
                 email2.AddHeaderField("Message-Id", "<multisendcon" + Path.GetRandomFileName() + ">");
                 email2.AddHeaderField("Subject", Resources.str.strNDRSubject);
                 email2.AddHeaderField("content-type", "multipart/report; report-type=delivery-status; boundary=\"" + mime_sep + "\";");
@@ -522,7 +522,7 @@ namespace MultiSendconService
             mailman.ReadTimeout = 90;
 
             string org_envelope_sender = "";
-            string otherrecipients = "";
+            string all_recipients = "";
             string orgrecipients = "";
             string org_heloname = "";
             string first_recipient = "";
@@ -550,10 +550,10 @@ namespace MultiSendconService
                                 string rec = line.Substring(strcheck.Length).Trim();
                                 if (first_recipient == "")
                                     first_recipient = rec;
-                                if (otherrecipients == "")
-                                    otherrecipients = rec;
+                                if (all_recipients == "")
+                                    all_recipients = rec;
                                 else
-                                    otherrecipients = otherrecipients + ", " + rec;
+                                    all_recipients = all_recipients + ", " + rec;
                                 if (orgrecipients == "")
                                     orgrecipients = rec;
                                 else
@@ -587,7 +587,7 @@ namespace MultiSendconService
                     if (debug_retry_counter >= 10)
                     {
                         log(thread_nr, String.Format(Resources.str.strErrorReadFileException, filename, exp.ToString()));
-                        Send_NDR(null, Resources.str.strNDRReasonFile, otherrecipients, org_envelope_sender);
+                        Send_NDR(null, Resources.str.strNDRReasonFile, all_recipients, org_envelope_sender);
                         string path = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
                         path += "\\" + "badmail";
                         Directory.CreateDirectory(path);
@@ -622,7 +622,7 @@ namespace MultiSendconService
             catch
             {
                 log(thread_nr, String.Format(Resources.str.strErrorReadFile, filename + ".filtered"));
-                Send_NDR(null, Resources.str.strNDRReasonFile, otherrecipients, org_envelope_sender);
+                Send_NDR(null, Resources.str.strNDRReasonFile, all_recipients, org_envelope_sender);
                 string path = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
                 path += "\\" + "badmail";
                 Directory.CreateDirectory(path);
@@ -707,7 +707,7 @@ namespace MultiSendconService
             if (acc == null)
             {
                 log(thread_nr, String.Format(Resources.str.strNoMatchingAccount, org_envelope_senderADR));
-                Send_NDR(email, String.Format(Resources.str.strNoMatchingAccount, org_envelope_senderADR), otherrecipients, org_envelope_sender);
+                Send_NDR(email, String.Format(Resources.str.strNoMatchingAccount, org_envelope_senderADR), all_recipients, org_envelope_sender);
                 lock (lock_files_already_queued)
                 {
                     File.Delete(filename);
@@ -826,7 +826,7 @@ namespace MultiSendconService
                 catch
                 {
                     log(thread_nr, Resources.str.strNDRReasonFile);
-                    Send_NDR(null, Resources.str.strNDRReasonFile, otherrecipients, org_envelope_sender);
+                    Send_NDR(null, Resources.str.strNDRReasonFile, all_recipients, org_envelope_sender);
                     string path = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
                     path += "\\" + "badmail";
                     Directory.CreateDirectory(path);
@@ -852,7 +852,7 @@ namespace MultiSendconService
                                                     Path.GetFileName(filename),
                                                     acc.Descriptive_Name,
                                                     envelope_sender,
-                                                    otherrecipients));
+                                                    all_recipients));
                 mailman.AutoFix = false;
                 mailman.ReadTimeout = acc.Timeout;
                 success = mailman.SendMime(envelope_sender, orgrecipients, email_str);
@@ -894,7 +894,7 @@ namespace MultiSendconService
                         }
                     }
                     log(thread_nr, String.Format(Resources.str.strCouldNotSendError, error_first_answer_str));
-                    Send_NDR(email, String.Format(Resources.str.strSMTPErrorFrom, acc.Servername, error_first_answer_str), otherrecipients, org_envelope_sender);
+                    Send_NDR(email, String.Format(Resources.str.strSMTPErrorFrom, acc.Servername, error_first_answer_str), all_recipients, org_envelope_sender);
                     lock (lock_files_already_queued)
                     {
                         File.Delete(filename);
@@ -941,10 +941,10 @@ namespace MultiSendconService
                     mailman.ClientIpAddress = acc.LocalIPAddress;
 
                 int i = 0;
-                bool is_sent = true;
+                bool try_next_mx = true;
                 string attempted_mx = "";
                 string error_first_answer_str = "";
-                while (is_sent && i < mxrecords.Count)
+                while (try_next_mx && i < mxrecords.Count)
                 {
                     attempted_mx = mxrecords.GetString(i);
                     mailman.SmtpHost = attempted_mx.Trim();
@@ -981,7 +981,7 @@ namespace MultiSendconService
                     catch
                     {
                         log(thread_nr, String.Format(Resources.str.strErrorReadFile, ""));
-                        Send_NDR(null, Resources.str.strNDRReasonFile, otherrecipients, org_envelope_sender);
+                        Send_NDR(null, Resources.str.strNDRReasonFile, all_recipients, org_envelope_sender);
                         string path = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
                         path += "\\" + "badmail";
                         Directory.CreateDirectory(path);
@@ -1021,7 +1021,7 @@ namespace MultiSendconService
                     }
                     if (success)
                     {
-                        is_sent = false;
+                        try_next_mx = false;
                         debuglog(thread_nr, curSendThreads.Count(), "Success! LastError: " + mailman.LastErrorText);
                     }
                     else
@@ -1029,7 +1029,7 @@ namespace MultiSendconService
                         error_first_answer_str = Seldenix.Chilkat_Utilities.get_smtp_first_error_in_answers_from_mailman(mailman);
                         debuglog(thread_nr, curSendThreads.Count(), "SMTP error from " + attempted_mx + ": " + error_first_answer_str);
                         i++;
-                        is_sent = mailman.SmtpSessionLog.Trim() == "";
+                        try_next_mx = mailman.SmtpSessionLog.Trim() == "";
                     }
                 }
 
@@ -1246,8 +1246,8 @@ namespace MultiSendconService
                 // some servlets don't find the Chilkat to parsing failed delivery notifications, so we do it ourself
                 Chilkat.Email chilkatEmail = new Chilkat.Email();
                 chilkatEmail.LoadEml(filename);
-                int in_len = chilkatEmail.NumTo;
-                for (int i = 0; i < in_len; i++)
+                int to_count = chilkatEmail.NumTo;
+                for (int i = 0; i < to_count; i++)
                 {
                     if (i > 0)
                         ndr_to += ", ";
@@ -1393,7 +1393,7 @@ namespace MultiSendconService
                     else
                     {
                         // shortener is enabled and we are more than one hour since last shortening 
-                        // shorten full logfile so that it contains MaxLogfileEntries lines
+                        // shorten full logfile so that it contains MaxLogfileLines lines
 
                         last_time_shortened = DateTime.Now;
                         // create folder and / or logfile if not existing
@@ -1416,7 +1416,7 @@ namespace MultiSendconService
                                 length++;
                         }
 
-                        // copy last MaxLogfileEntries entries to the new logfile
+                        // copy last MaxLogfileLines entries to the new logfile
                         using (StreamWriter outputFile = File.AppendText(logfile))
                         {
                             int count = 0;
@@ -1500,7 +1500,7 @@ namespace MultiSendconService
                     else
                     {
                         // shortener is enabled and we are more than one hour since last shortening 
-                        // shorten full logfile so that it contains MaxLogfileEntries lines
+                        // shorten full logfile so that it contains maxlogfilelines lines
 
                         debug_last_time_shortened = DateTime.Now;
                         // create folder and / or logfile if not existing
@@ -1523,7 +1523,7 @@ namespace MultiSendconService
                                 length++;
                         }
 
-                        // copy last MaxLogfileEntries entries to the new logfile
+                        // copy last maxlogfilelines entries to the new logfile
                         using (StreamWriter outputFile = File.AppendText(logfile))
                         {
                             int count = 0;

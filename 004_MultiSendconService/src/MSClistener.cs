@@ -59,7 +59,7 @@ namespace MultiSendconService
 			int counter = 1;
 
 			DateTime last_day = DateTime.Now;
-			bool aan_het_uitlezen = false;
+			bool restart_listener = false;
 
 			while (true)
 			{
@@ -94,10 +94,10 @@ namespace MultiSendconService
 					listener.Bind( localEndPoint );
 					listener.Listen(100);
 
-					aan_het_uitlezen = false;
+					restart_listener = false;
 
 
-					while ( !Reread_Settings  && !aan_het_uitlezen)
+					while ( !Reread_Settings  && !restart_listener)
 					{
 						// Set the event to nonsignaled state.
 						new_connection_accepted.Reset();
@@ -135,15 +135,15 @@ namespace MultiSendconService
 							}
 							if ( i == WaitHandle.WaitTimeout )
 							{
-								int sake_opens = 0;
+								int open_connections = 0;
 								foreach ( StateObject so in connections )
 								{
 									if ( so.workSocket != null && so.workSocket.IsBound && so.workSocket.Connected )
-										sake_opens++;
+										open_connections++;
 								}
-								if ( sake_opens == 0)
+								if ( open_connections == 0)
 								{
-									aan_het_uitlezen = true;
+									restart_listener = true;
 									break;
 								};
 							}
@@ -429,12 +429,12 @@ namespace MultiSendconService
 					foreach ( account_and_recipients aar in list_of_recips_to_files )
 					{
             StreamWriter writer = null;
-            string errors = "";
+            string tmp_filename = "";
             string CWD = System.IO.Path.GetDirectoryName ( System.Reflection.Assembly.GetExecutingAssembly().Location );
             string folder =  CWD + "\\queue";
             System.IO.Directory.CreateDirectory ( folder );
 
-            get_unique_message_filename ( folder, out writer, out errors );
+            get_unique_message_filename ( folder, out writer, out tmp_filename );
 
 						// read the message and write only the needed recipient.
 						using ( StreamReader reader = new StreamReader(state.msgFilename))
@@ -483,9 +483,9 @@ namespace MultiSendconService
 							recip_cons = aar.recipients[0] + ", ... (" + aar.recipients.Count.ToString() + ")";
 						}
 
-            MSCService.log ( string.Format ( MultiSendconService.Resources.str.strEmailFromToSavedAs, state.envelope_sender, recip_cons, System.IO.Path.GetFileName(errors.Replace ( ".tmp", ".eml" ) ) ));
+            MSCService.log ( string.Format ( MultiSendconService.Resources.str.strEmailFromToSavedAs, state.envelope_sender, recip_cons, System.IO.Path.GetFileName(tmp_filename.Replace ( ".tmp", ".eml" ) ) ));
 
-						File.Move ( errors, errors.Replace ( ".tmp", ".eml" ) );
+						File.Move ( tmp_filename, tmp_filename.Replace ( ".tmp", ".eml" ) );
 					}
 
 					File.Delete ( state.msgFilename );
@@ -644,15 +644,15 @@ namespace MultiSendconService
 						else
 						{
               StreamWriter writer = null;
-              string errors = "";
+              string tmp_filename = "";
               string CWD = System.IO.Path.GetDirectoryName ( System.Reflection.Assembly.GetExecutingAssembly().Location );
               string folder =  CWD + "\\queue";
               System.IO.Directory.CreateDirectory ( folder );
 
-              get_unique_message_filename ( folder, out writer, out errors );
+              get_unique_message_filename ( folder, out writer, out tmp_filename );
 
               state.msgWriter = writer;
-              state.msgFilename = errors;
+              state.msgFilename = tmp_filename;
 
               state.msgWriter.Write ( "X-MultiSendcon-HeloDomain: " + state.helo_domain + "\r\n" );
 							state.msgWriter.Write ( "X-MultiSendcon-Sender: " + state.envelope_sender + "\r\n" );
