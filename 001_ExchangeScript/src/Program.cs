@@ -92,47 +92,47 @@ namespace ExchangeScript
                 // given on the command line is not preserved.
                 for (int z = 0; z < args.Length; z++) args_string = args_string + " " + args[z];
                 args_string = args_string.Trim();
-                string PowershellPath = @"c:\program files\microsoft\exchange server\v14\";
-                string ExchangeCommand = @"-command "". '" + PowershellPath + @"bin\RemoteExchange.ps1'; Connect-ExchangeServer -auto; ";
+                string ExchangePath = @"c:\program files\microsoft\exchange server\v14\";
+                string ExchangeCommand = @"-command "". '" + ExchangePath + @"bin\RemoteExchange.ps1'; Connect-ExchangeServer -auto; ";
 
                 string Ex15Path = "";
                 string Ex14Path = "";
-                string Ex13Path = "";
+                string Ex2007Path = "";
 
                 // check Registry for ExchangePath Infos
-                object Ex15Pathtest2 = Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\ExchangeServer\v15\Setup", "MsiInstallPath", "");
-                if (Ex15Pathtest2 != null) Ex15Path = Ex15Pathtest2.ToString();
+                object Ex15PathValue = Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\ExchangeServer\v15\Setup", "MsiInstallPath", "");
+                if (Ex15PathValue != null) Ex15Path = Ex15PathValue.ToString();
 
-                object Ex14Pathtest2 = Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\ExchangeServer\v14\Setup", "MsiInstallPath", "");
-                if (Ex14Pathtest2 != null) Ex14Path = Ex14Pathtest2.ToString();
+                object Ex14PathValue = Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\ExchangeServer\v14\Setup", "MsiInstallPath", "");
+                if (Ex14PathValue != null) Ex14Path = Ex14PathValue.ToString();
 
                 // Registry.GetValue returns null when the key is missing and the given default ""
                 // when only the value is missing, so both cases leave the path empty.
-                object Ex13Pathtest2 = Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Exchange\Setup", "MsiInstallPath", "");
-                if (Ex13Pathtest2 != null) Ex13Path = Ex13Pathtest2.ToString();
+                object Ex2007PathValue = Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Exchange\Setup", "MsiInstallPath", "");
+                if (Ex2007PathValue != null) Ex2007Path = Ex2007PathValue.ToString();
 
 
                 // Newest version wins: v15 is checked before v14, and the older key only when
                 // neither is found.
                 if (Ex15Path != "")
                 {
-                    PowershellPath = Ex15Path;
-                    ExchangeCommand = @"-command "". '" + PowershellPath + @"bin\RemoteExchange.ps1'; Connect-ExchangeServer -auto; " + args_string + "\"";
-                    log_and_console(string.Format("Found Exchange 2013 at {0}", PowershellPath));
+                    ExchangePath = Ex15Path;
+                    ExchangeCommand = @"-command "". '" + ExchangePath + @"bin\RemoteExchange.ps1'; Connect-ExchangeServer -auto; " + args_string + "\"";
+                    log_and_console(string.Format("Found Exchange 2013 at {0}", ExchangePath));
                 }
                 else if (Ex14Path != "")
                 {
-                    PowershellPath = Ex14Path;
-                    ExchangeCommand = @"-command "". '" + PowershellPath + @"bin\RemoteExchange.ps1'; Connect-ExchangeServer -auto; " + args_string + "\"";
-                    log_and_console(string.Format("Found Exchange 2010 at {0}", PowershellPath));
+                    ExchangePath = Ex14Path;
+                    ExchangeCommand = @"-command "". '" + ExchangePath + @"bin\RemoteExchange.ps1'; Connect-ExchangeServer -auto; " + args_string + "\"";
+                    log_and_console(string.Format("Found Exchange 2010 at {0}", ExchangePath));
                 }
-                else if (Ex13Path != "")
+                else if (Ex2007Path != "")
                 {
-                    PowershellPath = Ex13Path;
+                    ExchangePath = Ex2007Path;
                     // This version loads a console file instead of dot-sourcing
                     // RemoteExchange.ps1, and the user's command is wrapped in its own quotes.
-                    ExchangeCommand = @"-PSConsoleFile """ + PowershellPath + @"bin\exshell.psc1"" -command """ + args_string + "\"";
-                    log_and_console(string.Format("Found Exchange 2007 at {0}", PowershellPath));
+                    ExchangeCommand = @"-PSConsoleFile """ + ExchangePath + @"bin\exshell.psc1"" -command """ + args_string + "\"";
+                    log_and_console(string.Format("Found Exchange 2007 at {0}", ExchangePath));
                 }
                 else
                 {

@@ -62,21 +62,21 @@ namespace InstallSendConnector
             try
             {
                 string path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-                string debugfile = path + whichfile;
+                string protocolfile = path + whichfile;
                 if (!Directory.Exists(path))
                 {
                     Directory.CreateDirectory(path);
                 }
-                if (!File.Exists(debugfile))
+                if (!File.Exists(protocolfile))
                 {
-                    File.CreateText(debugfile).Close();
+                    File.CreateText(protocolfile).Close();
                 }
                 // now append...
-                using (StreamWriter sr = File.AppendText(debugfile))
+                using (StreamWriter sw = File.AppendText(protocolfile))
                 {
-                    sr.Write(logentry + Environment.NewLine);
-                    sr.Flush();
-                    sr.Close();
+                    sw.Write(logentry + Environment.NewLine);
+                    sw.Flush();
+                    sw.Close();
                 }
             }
             catch (IOException ex)
@@ -102,11 +102,11 @@ namespace InstallSendConnector
                     File.CreateText(debugfile).Close();
                 }
                 // now append...
-                using (StreamWriter sr = File.AppendText(debugfile))
+                using (StreamWriter sw = File.AppendText(debugfile))
                 {
-                    sr.Write(DateTime.Now.ToString() + ": " + logentry + Environment.NewLine);
-                    sr.Flush();
-                    sr.Close();
+                    sw.Write(DateTime.Now.ToString() + ": " + logentry + Environment.NewLine);
+                    sw.Flush();
+                    sw.Close();
                 }
             }
             catch (IOException ex)
@@ -235,17 +235,17 @@ namespace InstallSendConnector
                     // This text is only written to the log, so keep it in step with the parameters
                     // below.
                     log("Shell command: new-sendconnector -name MultiSendcon -Addressspaces 'SMTP:*;100' -port 2500 -SmarthostAuthMechanism none -smarthosts " + ipaddress + " -DNSRoutingEnabled $false;");
-                    Command AddMailbox = new Command("New-Sendconnector");
-                    AddMailbox.Parameters.Add("name", "MultiSendcon");
+                    Command NewSendConnector = new Command("New-Sendconnector");
+                    NewSendConnector.Parameters.Add("name", "MultiSendcon");
                     // "*" matches every domain, and 100 is the cost of this address space.
-                    AddMailbox.Parameters.Add("addressspaces", "SMTP:*;100");
-                    AddMailbox.Parameters.Add("port", 2500);
-                    AddMailbox.Parameters.Add("smarthostAuthMechanism", "none");
-                    AddMailbox.Parameters.Add("smarthosts", ipaddress);
-                    AddMailbox.Parameters.Add("DNSRoutingEnabled", false);
+                    NewSendConnector.Parameters.Add("addressspaces", "SMTP:*;100");
+                    NewSendConnector.Parameters.Add("port", 2500);
+                    NewSendConnector.Parameters.Add("smarthostAuthMechanism", "none");
+                    NewSendConnector.Parameters.Add("smarthosts", ipaddress);
+                    NewSendConnector.Parameters.Add("DNSRoutingEnabled", false);
                     // A remote session cannot answer a confirmation prompt, so it is turned off.
-                    AddMailbox.Parameters.Add("Confirm", false);
-                    newPipeline.Commands.Add(AddMailbox);
+                    NewSendConnector.Parameters.Add("Confirm", false);
+                    newPipeline.Commands.Add(NewSendConnector);
 
                     // Execute the command
                     Collection<PSObject> newPipelineResults = newPipeline.Invoke();

@@ -8,7 +8,7 @@ namespace InstallSendConnector.Properties
 	[GeneratedCode("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "17.6.0.0")]
 	internal sealed class Settings : ApplicationSettingsBase
 	{
-		private static Settings defaultInstance = (Settings)SettingsBase.Synchronized((SettingsBase)(object)new Settings());
+		private static Settings defaultInstance = (Settings)SettingsBase.Synchronized(new Settings());
 		public static Settings Default => defaultInstance;
 	}
 }
