@@ -169,11 +169,9 @@ namespace MultiSendcon
             {
             // Escape turns '*' into "\*", and that escaped form is what gets replaced; for example
             // "*@x?.com" becomes "^.*@x.\.com$".
-            String x = "^" + System.Text.RegularExpressions.Regex.Escape(pattern).
+            return "^" + System.Text.RegularExpressions.Regex.Escape(pattern).
                                       Replace("\\*", ".*").
                                       Replace("\\?", ".") + "$";
-
-            return x;
             }
 
         /// <summary>

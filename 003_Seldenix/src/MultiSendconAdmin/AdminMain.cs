@@ -36,7 +36,7 @@ namespace MultiSendconAdmin
         private System.Windows.Forms.CheckBox cbStopUpdate;
         private System.Windows.Forms.ToolTip toolTip1;
         private System.Windows.Forms.HelpProvider helpProvider1;
-        private System.Windows.Forms.Timer TimerReadPipe;
+        private System.Windows.Forms.Timer TimerReadLog;
 
         //---------------------------------------------------------------------
 
@@ -109,7 +109,7 @@ namespace MultiSendconAdmin
             }
 
             // Polling starts last, after the client and Config exist.
-            TimerReadPipe.Enabled=true;
+            TimerReadLog.Enabled=true;
         }
 
         //---------------------------------------------------------------------
@@ -261,7 +261,7 @@ namespace MultiSendconAdmin
 
         //---------------------------------------------------------------------
 
-        private void TimerReadPipe_Tick(object sender, EventArgs e)
+        private void TimerReadLog_Tick(object sender, EventArgs e)
         {
             bool changed = false;
 
@@ -292,7 +292,7 @@ namespace MultiSendconAdmin
                     {
                         // Stopped before the modal dialog, because a Windows Forms timer keeps
                         // ticking inside ShowDialog's message loop.
-                        TimerReadPipe.Enabled=false;
+                        TimerReadLog.Enabled=false;
                         FormNoService f = new FormNoService();
                         f.ShowDialog();
                         Close();
@@ -351,7 +351,7 @@ namespace MultiSendconAdmin
             this.btnConfigure = new System.Windows.Forms.Button();
             this.logdisplay = new System.Windows.Forms.TextBox();
             this.btnExit = new System.Windows.Forms.Button();
-            this.TimerReadPipe = new System.Windows.Forms.Timer(this.components);
+            this.TimerReadLog = new System.Windows.Forms.Timer(this.components);
             this.cbStopUpdate = new System.Windows.Forms.CheckBox();
             this.toolTip1 = new System.Windows.Forms.ToolTip(this.components);
             this.helpProvider1 = new System.Windows.Forms.HelpProvider();
@@ -385,10 +385,10 @@ namespace MultiSendconAdmin
             this.btnExit.UseVisualStyleBackColor = true;
             this.btnExit.Click += new System.EventHandler(this.btnExit_Click);
             // 
-            // TimerReadPipe
+            // TimerReadLog
             // 
-            this.TimerReadPipe.Interval = 500;
-            this.TimerReadPipe.Tick += new System.EventHandler(this.TimerReadPipe_Tick);
+            this.TimerReadLog.Interval = 500;
+            this.TimerReadLog.Tick += new System.EventHandler(this.TimerReadLog_Tick);
             // 
             // cbStopUpdate
             // 

@@ -63,7 +63,7 @@ namespace MultiSendconAdmin
             InitializeComponent();
         }
 
-        private void FormSMTP_Account_Load(object sender, EventArgs e)
+        private void FormSMTP_Account_dns_Load(object sender, EventArgs e)
         {
             tbDescriptiveName.Text = Account.Descriptive_Name;
             cbLocalIP.Items.Add("default");
@@ -639,7 +639,7 @@ namespace MultiSendconAdmin
             this.MinimizeBox = false;
             this.Name = "FormSMTP_Account_dns";
             this.helpProvider1.SetShowHelp(this, ((bool)(resources.GetObject("$this.ShowHelp"))));
-            this.Load += new System.EventHandler(this.FormSMTP_Account_Load);
+            this.Load += new System.EventHandler(this.FormSMTP_Account_dns_Load);
             ((System.ComponentModel.ISupportInitialize)(this.errorProvider1)).EndInit();
             this.groupReplace.ResumeLayout(false);
             this.groupReplace.PerformLayout();

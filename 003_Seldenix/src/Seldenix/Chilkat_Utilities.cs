@@ -7,9 +7,7 @@ namespace Seldenix
         public static string get_smtp_answer_from_mailman(Chilkat.MailMan mailman)
         {
             string tmpchars;
-            string resultstr;
-            resultstr = mailman.SmtpSessionLog;
-            tmpchars = resultstr.Trim();
+            tmpchars = mailman.SmtpSessionLog.Trim();
 
             if (tmpchars.Length > 2)
             {
@@ -30,9 +28,7 @@ namespace Seldenix
         public static string get_smtp_first_error_in_answers_from_mailman(Chilkat.MailMan mailman)
         {
             string tmpchars;
-            string resultstr;
-            resultstr = mailman.SmtpSessionLog;
-            tmpchars = resultstr.Trim();
+            tmpchars = mailman.SmtpSessionLog.Trim();
 
             if (tmpchars.Length > 2)
             {
@@ -40,8 +36,7 @@ namespace Seldenix
                 string[] lines = tmpchars.Split(new char[] { '\n' });
                 foreach (string line in lines)
                 {
-                    string trimmed_line = line;
-                    trimmed_line = trimmed_line.Trim();
+                    string trimmed_line = line.Trim();
 
                     if (trimmed_line.IndexOf(" ") >= 0)
                     {
@@ -60,9 +55,7 @@ namespace Seldenix
             }
             else
             {
-                int tmpint;
-                tmpint = mailman.LastSmtpStatus;
-                tmpchars = tmpint.ToString();
+                tmpchars = mailman.LastSmtpStatus.ToString();
                 if (tmpchars == "0") tmpchars = "[no connection]";
                 return tmpchars;
             }

@@ -34,7 +34,7 @@ namespace Seldenix
             ArrayList addresses;
             addresses = Parse_Mailaddresses(instr);
             if (addresses.Count == 0) return "";
-            else return ((string)addresses[0]).ToString().ToLower();
+            else return ((string)addresses[0]).ToLower();
         }
 
         public static string ExtractMultipleAddressesfromList(ArrayList adrs)
@@ -212,18 +212,18 @@ namespace Seldenix
 
                 if (
                     (
-                      ((int)tmpaddress.IndexOf("@", 0)) > (0)
+                      tmpaddress.IndexOf("@", 0) > 0
                       )
                       &&
-                      ((int)tmpaddress.IndexOf("@", 0)) < tmpaddress.Length - 1
+                      tmpaddress.IndexOf("@", 0) < tmpaddress.Length - 1
                       )
                 {
                     string domain;
                     domain = tmpaddress.Substring(tmpaddress.IndexOf("@", 0) + 1);
                     if (
-                      ((int)domain.IndexOf("@", 0)) < (0)
+                      domain.IndexOf("@", 0) < 0
                       &&
-                       (((int)domain.IndexOf(".", 0)) > (0))
+                       (domain.IndexOf(".", 0) > 0)
 
                        &&
                        (domain.Substring(0, 1) != "_")
@@ -296,20 +296,20 @@ namespace Seldenix
 
             if (
                 (
-                  ((int)tmpaddress.IndexOf("@", 0)) > (0)
+                  tmpaddress.IndexOf("@", 0) > 0
                   )
                   &&
-                  ((int)tmpaddress.IndexOf("@", 0)) < tmpaddress.Length - 1
+                  tmpaddress.IndexOf("@", 0) < tmpaddress.Length - 1
                   )
             {
                 string domain;
                 domain = tmpaddress.Substring(tmpaddress.IndexOf("@", 0) + 1);
                 if (
-                  ((int)domain.IndexOf("@", 0)) >= (0)
+                  domain.IndexOf("@", 0) >= 0
                   )
                     return false;
 
-                if ((int)domain.IndexOf(".", 0) <= (0))
+                if (domain.IndexOf(".", 0) <= 0)
                     return false;
 
                 if (domain.Substring(0, 1) == "_") return false;
@@ -372,12 +372,12 @@ namespace Seldenix
                 }
                 else break;
 
-            if ((int)tmpaddress.IndexOf("@", 0) >= (0)) return false;
+            if (tmpaddress.IndexOf("@", 0) >= 0) return false;
 
             string domain;
             domain = tmpaddress;
 
-            if (((int)domain.IndexOf(".", 0)) <= (0)) return false;
+            if (domain.IndexOf(".", 0) <= 0) return false;
             if (domain.Substring(0, 1) == "_") return false;
             if (domain.Substring(domain.Length - 1) == "_") return false;
             if (domain.Substring(0, 1) == "-") return false;
@@ -393,9 +393,7 @@ namespace Seldenix
         public static string Chilkat_extract_Serverresponse_from_SMTP_Sessionlog(string Sessionlog, string LastSmtpStatus)
         {
             string tmpchars;
-            string resultstr;
-            resultstr = Sessionlog;
-            tmpchars = resultstr.Trim();
+            tmpchars = Sessionlog.Trim();
 
             if (tmpchars.Length > 2)
             {
@@ -415,9 +413,7 @@ namespace Seldenix
         public static string Chilkat_extract_Serverresponse_from_POP3_Sessionlog(string Sessionlog)
         {
             string tmpchars;
-            string resultstr;
-            resultstr = Sessionlog;
-            tmpchars = resultstr.Trim();
+            tmpchars = Sessionlog.Trim();
 
             if (tmpchars.Length > 2)
             {
@@ -529,21 +525,21 @@ namespace Seldenix
         {
             ArrayList addresses;
             addresses = Parse_IPs(instr);
-            if (addresses.Count > 0) return ((string)addresses[0]).ToString();
+            if (addresses.Count > 0) return (string)addresses[0];
             else return "";
         }
 
         public static string GetRFC822Date(DateTime dt)
         {
             TimeSpan offset = TimeZone.CurrentTimeZone.GetUtcOffset(dt);
-            int dstHours = offset.Hours;
-            string dstHoursString = "+" + dstHours.ToString().PadLeft(2, '0');
-            if (dstHours < 0)
+            int offsetHours = offset.Hours;
+            string offsetHoursString = "+" + offsetHours.ToString().PadLeft(2, '0');
+            if (offsetHours < 0)
             {
-                int positive_dstHours = dstHours * -1;
-                dstHoursString = "-" + positive_dstHours.ToString().PadLeft(2, '0');
+                int positive_offsetHours = offsetHours * -1;
+                offsetHoursString = "-" + positive_offsetHours.ToString().PadLeft(2, '0');
             }
-            return dt.ToString("ddd, dd MMM yyyy HH:mm:ss " + dstHoursString + Math.Abs(offset.Minutes).ToString("00"), System.Globalization.CultureInfo.InvariantCulture);
+            return dt.ToString("ddd, dd MMM yyyy HH:mm:ss " + offsetHoursString + Math.Abs(offset.Minutes).ToString("00"), System.Globalization.CultureInfo.InvariantCulture);
         }
 
 

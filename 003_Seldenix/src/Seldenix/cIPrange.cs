@@ -46,12 +46,12 @@ namespace Seldenix
             string ip = string.Empty;
             for (int i = 0; i < 4; i++)
             {
-                int num = (int)(longIP / Math.Pow(256, (3 - i)));
-                longIP = longIP - (long)(num * Math.Pow(256, (3 - i)));
+                int octet = (int)(longIP / Math.Pow(256, (3 - i)));
+                longIP = longIP - (long)(octet * Math.Pow(256, (3 - i)));
                 if (i == 0)
-                    ip = num.ToString();
+                    ip = octet.ToString();
                 else
-                    ip = ip + "." + num.ToString();
+                    ip = ip + "." + octet.ToString();
             }
             return ip;
         }
